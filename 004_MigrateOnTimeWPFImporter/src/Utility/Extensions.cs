@@ -1,0 +1,21 @@
+namespace MigrateOnTime.WPF.Importer.Utility
+{
+    using System;
+
+    public static class Extensions
+    {
+        /// <summary>
+        /// Removes one pair of enclosing double quotes, e.g. "\"abc\"" becomes "abc". A lone "\""
+        /// starts and ends with the quote and makes Substring throw.
+        /// </summary>
+        public static string RemoveQuotes(this string value)
+        {
+            if (value.StartsWith("\"") && value.EndsWith("\""))
+            {
+                return value.Substring(1, value.Length - 2);
+            }
+
+            return value;
+        }
+    }
+}
