@@ -97,12 +97,14 @@ namespace MigrateOnTime.OnTimeApi
             maxApiCallsPerSecond = 25;
             lastApiCall = DateTime.Now;
             totalApiCalls = 0;
-            // TryParse writes 0 when the setting is missing or not a number, so the default of 25
-            // does not survive a failed parse.
-            int.TryParse(ConfigurationManager.AppSettings["maxApiCallsPerSecond"], out maxApiCallsPerSecond);
+            // A missing or non-numeric setting keeps the default of 25.
+            int configured;
+            if (int.TryParse(ConfigurationManager.AppSettings["maxApiCallsPerSecond"], out configured))
+            {
+                maxApiCallsPerSecond = configured;
+            }
             // Keeps a margin of three calls below the configured limit. For example, a setting of
-            // 25 gives 22 calls per window. A missing setting gives 0 - 3, which is then raised to
-            // 1.
+            // 25 gives 22 calls per window.
             maxApiCallsPerSecond = maxApiCallsPerSecond - 3;
             if (maxApiCallsPerSecond < 1)
             {

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using MigrateOnTime.MVC.Models;
-using MigrateOnTime.Utility.Handlers;
-using MigrateOnTime.Utility.Recorder;
 using MigrateOnTime.Utility.Repository;
 
 namespace MigrateOnTime.MVC.Controllers

@@ -1,8 +1,10 @@
 namespace MigrateOnTime.OnTimeApi.Helpers
 {
     /// <summary>
-    /// Description holds the scope text sent with the token request.
+    /// Description holds the scope text sent with the token request. Values are single bits, so
+    /// scopes combine with |, and a combined value sends each scope's text.
     /// </summary>
+    [System.Flags]
     public enum ScopeEnum
     {
         [System.ComponentModel.Description("read")]
@@ -10,5 +12,17 @@ namespace MigrateOnTime.OnTimeApi.Helpers
 
         [System.ComponentModel.Description("read write")]
         ReadWrite,
+
+        [System.ComponentModel.Description("data_read")]
+        DataRead = 2,
+
+        [System.ComponentModel.Description("data_write")]
+        DataWrite = 4,
+
+        [System.ComponentModel.Description("data_delete")]
+        DataDelete = 8,
+
+        [System.ComponentModel.Description("manage_planning")]
+        ManagePlanning = 16,
     }
 }
