@@ -851,8 +851,8 @@ namespace MigrateOnTime.OnTimeApi
                 }
                 worklog = SetUpWorklog(worklog);
                 // Logs whose user has no mapping are skipped by returning null, so users must be
-                // uploaded first.
-                if (worklog.User.Id == null)
+                // uploaded first. The in-memory repository answers null for such a user.
+                if (worklog.User?.Id == null)
                 {
                     return null;
                 }
@@ -1320,6 +1320,11 @@ namespace MigrateOnTime.OnTimeApi
             {
                 customFields = GetCustomFields();
             }
+            // An item with no custom fields is posted with an empty set.
+            if (item.CustomFields == null)
+            {
+                item.CustomFields = new Dictionary<string, object>();
+            }
             var newCustomFields = new Dictionary<string, object>();
             // Keys are source custom-field ExternalIds. Non-null values are re-keyed by the
             // service field's Name. Values whose field has no matching Id in the fetched list are
@@ -1330,7 +1335,8 @@ namespace MigrateOnTime.OnTimeApi
                 {
                     var mapping = GetByExternalId(new CustomField { ExternalId = key });
 
-                    var foundCustomField = customFields.Where(cf => cf.Id == mapping.Id);
+                    // The in-memory repository answers null for a field it has no mapping of.
+                    var foundCustomField = customFields.Where(cf => cf.Id == mapping?.Id);
 
                     if (foundCustomField.HasAny())
                     {
