@@ -10,13 +10,13 @@ namespace MigrateOnTime.WPF.Importer.App_Start
         {
             // The shared mappings are created first so the importer-specific maps below are added
             // on top of them.
-            MigrateOnTime.MVC.AutoMapperConfig.CreateMappings();
+            Mapper.Initialize(cfg => { MigrateOnTime.MVC.AutoMapperConfig.CreateMappings(cfg);
 
-            Mapper.CreateMap<OnTimeApi.Models.SecurityRole, HeaderSecurityRole>();
-            Mapper.CreateMap<HeaderSecurityRole, OnTimeApi.Models.SecurityRole>();
+            cfg.CreateMap<OnTimeApi.Models.SecurityRole, HeaderSecurityRole>();
+            cfg.CreateMap<HeaderSecurityRole, OnTimeApi.Models.SecurityRole>();
 
             // Reading a role Id with .Value throws if the service returns a role without an Id.
-            Mapper
+            cfg
                 .CreateMap<OnTimeApi.Models.User, User>()
                 .ForMember(
                     dest => dest.SecurityRoles,
@@ -33,7 +33,7 @@ namespace MigrateOnTime.WPF.Importer.App_Start
                                 })
                                 .ToList());
                     });
-            Mapper
+            cfg
                 .CreateMap<User, OnTimeApi.Models.User>()
                 .ForMember(
                     dest => dest.Password,
@@ -41,7 +41,7 @@ namespace MigrateOnTime.WPF.Importer.App_Start
                     {
                         // The password is always sent empty; any password set on the local user is
                         // not carried over.
-                        opt.UseValue(string.Empty);
+                        opt.MapFrom(src => string.Empty);
                     }
                 )
                 .ForMember(
@@ -64,8 +64,9 @@ namespace MigrateOnTime.WPF.Importer.App_Start
                     {
                         // Every user mapped back to the service is marked active, whatever the
                         // local model says.
-                        opt.UseValue(true);
+                        opt.MapFrom(src => true);
                     });
+            });
         }
 
         public static void Stop()

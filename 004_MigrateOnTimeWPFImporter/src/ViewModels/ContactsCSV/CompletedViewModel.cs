@@ -7,6 +7,7 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.ContactsCSV
     using Magellan.Framework;
     using MigrateOnTime.MVC.Controllers;
     using MigrateOnTime.WPF.Importer.Controllers;
+    using Window = MigrateOnTime.WPF.Importer.Window;
 
     /// <summary>
     /// Final page of the contacts import, showing how many contacts were loaded and how many were

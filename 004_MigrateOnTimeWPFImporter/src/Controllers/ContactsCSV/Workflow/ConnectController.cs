@@ -6,7 +6,6 @@ using MigrateOnTime.OnTimeApi.Helpers;
 using MigrateOnTime.OnTimeApi.Models;
 using MigrateOnTime.Utility.Logging;
 using MigrateOnTime.WPF.Importer.ViewModels.ContactsCSV;
-using MigrateOnTime.WPF.Importer.Workflows.SchedulesCSV;
 using MigrateOnTime.WPF.Utility.OAuth;
 
 namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
@@ -74,7 +73,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                     Owner = Window.MainWindow
                 };
 
-                loginWindow.Show();
+                loginWindow.ShowDialog();
             }));
 
             // Did an error occur?
@@ -109,7 +108,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                 // Exchanges the authorization code for an access token. GetMe then calls the
                 // service with that token and supplies the login id used to authenticate the
                 // workflow.
-                onTimeProxy.ObtainAccessTokenFromAuthorizationCode(viewModel.Code, "www.telrino.com",
+                onTimeProxy.ObtainAccessTokenFromAuthorizationCode(viewModel.Code, LoginWindow.DefaultRedirectUrl,
                     ScopeEnum.ManagePlanning);
                 
                 workflow.Authenticate(onTimeProxy.GetMe().LoginId, onTimeProxy.Url);

@@ -6,7 +6,6 @@ using MigrateOnTime.Utility.Extensions;
 using MigrateOnTime.Utility.Logging;
 using MigrateOnTime.WPF.Importer.Models;
 using MigrateOnTime.WPF.Importer.ViewModels.ContactsCSV;
-using MigrateOnTime.WPF.Importer.Workflows.SchedulesCSV;
 
 namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
 {

@@ -55,15 +55,13 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
             viewModel.ClientId = "YOUR_CLIENT_ID";
             viewModel.ClientSecret = "YOUR_CLIENT_SECRET";
 
-            // Invoke blocks only until Show returns, not until the login window closes, so the
-            // Error and Code checks below see whatever the view model holds at that moment.
-            Application.Current.MainWindow.Dispatcher.Invoke(new Action(() =>
+            Application.Current.Dispatcher.Invoke(new Action(() =>
             {
                 new LoginWindow
                 {
                     ConnectViewModel = viewModel,
                     Owner = Application.Current.MainWindow
-                }.Show();
+                }.ShowDialog();
             }));
 
             if (!String.IsNullOrWhiteSpace(viewModel.Error))
@@ -89,7 +87,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
                 onTime.ClientSecret = viewModel.ClientSecret;
                 // Read, write and delete scopes are all requested because the import step posts
                 // users and deletes them again on rollback.
-                onTime.ObtainAccessTokenFromAuthorizationCode(viewModel.Code, "www.telrino.com", ScopeEnum.DataRead | ScopeEnum.DataWrite | ScopeEnum.DataDelete);
+                onTime.ObtainAccessTokenFromAuthorizationCode(viewModel.Code, LoginWindow.DefaultRedirectUrl, ScopeEnum.DataRead | ScopeEnum.DataWrite | ScopeEnum.DataDelete);
                 workflow.Authenticate(onTime.GetMe().LoginId, onTime.Url);
                 // ImportController reads this proxy back under the key "ontimeproxy".
                 workflow.Save("ontimeproxy", onTime);

@@ -1,0 +1,15 @@
+using System.Windows.Controls;
+
+namespace MigrateOnTime.WPF.Importer.Views.ContactsCSV
+{
+    public partial class LoadFileView : Page
+    {
+        /// <summary>
+        /// Code-behind only loads the XAML; page content is defined in markup.
+        /// </summary>
+        public LoadFileView()
+        {
+            InitializeComponent();
+        }
+    }
+}
