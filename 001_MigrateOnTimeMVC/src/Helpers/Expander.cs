@@ -37,6 +37,16 @@ namespace MigrateOnTime.MVC.Helpers
       }
     }
 
+    protected override void OnControlAdded(ControlEventArgs e)
+    {
+      base.OnControlAdded(e);
+
+      // Content added after the header lands behind it and would be docked first, covering the
+      // header's place; the header goes back to the back again.
+      if (header != null && e.Control != header)
+        header.SendToBack();
+    }
+
     public void Expand()
     {
       if (Expanded) return;
