@@ -26,8 +26,8 @@ namespace MigrateOnTime.WPF.Importer.Models
                 this.isSelected = value;
                 this.NotifyPropertyChanged("IsSelected");
 
-                // HeaderSecurityRole must be set before IsSelected changes, or this throws.
-                this.HeaderSecurityRole.UserSecurityRoleUpdated();
+                // A role mapped from the service is ticked before it has a header to recount.
+                this.HeaderSecurityRole?.UserSecurityRoleUpdated();
             }
         }
         public bool IsEnabled { get; set; }

@@ -47,7 +47,7 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.UsersCSV
         }
 
         /// <summary>
-        /// Rebuilds the users from the loaded file each time, then lays earlier role choices back
+        /// Rebuilds the users from the loaded file each time, then lays the earlier ticks back
         /// over them. The order of steps below matters: roles are added before the existing-user
         /// check disables them, and headers are linked last.
         /// </summary>
@@ -98,8 +98,9 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.UsersCSV
                     if (storedUser != null)
                     {
                         // This swaps in the stored role objects themselves; their
-                        // HeaderSecurityRole is set again below.
+                        // HeaderSecurityRole is set again below. A user left out stays out.
                         user.SecurityRoles = storedUser.SecurityRoles;
+                        user.IsSelected = storedUser.IsSelected;
                     }
                 }
             });

@@ -122,7 +122,8 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                             FirstName = ((string)type.GetField("_Field" + firstname_column.Index).GetValue(x)).RemoveQuotes(),
                             LastName = ((string)type.GetField("_Field" + lastname_column.Index).GetValue(x)).RemoveQuotes(),
                             Email = ((string)type.GetField("_Field" + email_column.Index).GetValue(x)).RemoveQuotes(),
-                            Phone = ((string)type.GetField("_Field" + phone_column.Index).GetValue(x)).RemoveQuotes(),
+                            // Phone is the one optional mapping, so it may have no column.
+                            Phone = phone_column == null ? null : ((string)type.GetField("_Field" + phone_column.Index).GetValue(x)).RemoveQuotes(),
                             CanLogin = true,
                             Status = "approved",
                         };
@@ -194,6 +195,9 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                                     // later batches with this name attach to the new company
                                     // instead of creating it twice.
                                     customers = OnTimeProxy.GetCustomers();
+                                    // A customer the service refused (one with a blank name)
+                                    // comes back without contacts: all of them count as rejected.
+                                    customer.Contacts = customer.Contacts ?? new List<MigrateOnTime.OnTimeApi.Models.Contact>();
                                     loadedContacts += customer.Contacts.Count();
                                     // Contacts the service did not create under the new company
                                     // count as rejected. Example: 10 sent and 8 returned adds 8
