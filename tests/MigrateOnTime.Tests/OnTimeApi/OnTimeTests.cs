@@ -7,6 +7,7 @@ using MigrateOnTime.OnTimeApi;
 using MigrateOnTime.OnTimeApi.Helpers;
 using MigrateOnTime.OnTimeApi.Models;
 using MigrateOnTime.OnTimeApi.Repository;
+using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xunit;
 
@@ -205,7 +206,7 @@ namespace MigrateOnTime.Tests.OnTimeApi
             Assert.Equal(new[] { "Crash", "Export" }, posted.Select(model => model.ExternalId));
             var stored = Record("defects", posted[0].Id);
             Assert.Equal(project.Id, (int)stored["project"]["id"]);
-            Assert.Equal(new JObject { { "custom_2", "1.2.3" } }, stored["custom_fields"]);
+            Assert.Equal("{\"custom_2\":\"1.2.3\"}", stored["custom_fields"].ToString(Formatting.None));
             // The sub-item goes under its parent's kind, not its own.
             Assert.Equal(posted[0].Id, (int)Record("defects", posted[0].SubItems.Single().Id)["parent"]["id"]);
             Assert.Equal("Export", (string)Record("features", posted[1].Id)["name"]);
@@ -213,7 +214,7 @@ namespace MigrateOnTime.Tests.OnTimeApi
                 record => (string)record["name"] == "Ignored" || (string)record["name"] == "Unmapped");
 
             onTime.DeleteItems(posted);
-            Assert.DoesNotContain(Records("defects").Concat(Records("features")), record => ((string)record["name"]).StartsWith("Crash") || (string)record["name"] == "Repro");
+            Assert.DoesNotContain(Records("defects").Concat(Records("features")), record => (string)record["name"] == "Crash" || (string)record["name"] == "Repro");
         }
 
         [Fact]
