@@ -1320,11 +1320,6 @@ namespace MigrateOnTime.OnTimeApi
             {
                 customFields = GetCustomFields();
             }
-            // An item with no custom fields is posted with an empty set.
-            if (item.CustomFields == null)
-            {
-                item.CustomFields = new Dictionary<string, object>();
-            }
             var newCustomFields = new Dictionary<string, object>();
             // Keys are source custom-field ExternalIds. Non-null values are re-keyed by the
             // service field's Name. Values whose field has no matching Id in the fetched list are

@@ -55,10 +55,10 @@ namespace MigrateOnTime.OnTimeApi.Models
         public DateTime? ReportedDate { get; set; }
 
         /// <summary>
-        /// Values keyed by custom field; posted under the service field's Name.
+        /// Values keyed by custom field; posted under the service field's Name. Empty, not null, on a new item.
         /// </summary>
         [JsonProperty("custom_fields")]
-        public IDictionary<string, object> CustomFields { get; set; }
+        public IDictionary<string, object> CustomFields { get; set; } = new Dictionary<string, object>();
 
         [JsonProperty("sub_items")]
         public IEnumerable<Item> SubItems { get; set; }
