@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
+using MigrateOnTime.Tests.OnTimeApi;
 using MigrateOnTime.OnTimeApi.Helpers;
 using MigrateOnTime.OnTimeApi.Models;
 using MigrateOnTime.WPF.Importer.App_Start;
@@ -35,7 +36,7 @@ namespace MigrateOnTime.Tests.Importer
         public void ContactsFromFileJoinExistingAndNewCustomersAcrossBatches()
         {
             Start<ContactsCSVWorkflowController>();
-            using (var service = StartService())
+            using (var standIn = new StandIn())
             {
                 var navigator = new PageNavigator();
                 var home = Assert.IsType<HomeViewModel>(Page(new HomeController().Index()).Model);
@@ -43,7 +44,7 @@ namespace MigrateOnTime.Tests.Importer
                 home.StartContactsMigration.Execute(null);
                 Assert.Null(Model<ConnectViewModel>(navigator.Result, "Connect").BaseUrl);
 
-                var signedIn = SignIn(service, ScopeEnum.ManagePlanning);
+                var signedIn = SignIn(standIn, ScopeEnum.ManagePlanning);
                 NinjectConfig.Get<Workflow>().Get<OnTime>("ontimeproxy").PostCustomer(new Company { Name = "ACME", Url = "http://acme.example" });
                 Assert.Null(Model<LoadFileViewModel>(signedIn, "LoadFile").FileName);
                 var controller = NinjectConfig.Get<ContactsCSVController>();
@@ -58,10 +59,10 @@ namespace MigrateOnTime.Tests.Importer
                 Assert.Equal("2", ConfigurationManager.AppSettings["batchSize"]);
                 var completed = Model<CompletedViewModel>(controller.Import(import), "Completed");
                 Assert.Equal(new object[] { 4, 1 }, completed.ContactsResults.Select(result => result.Value));
-                var customers = service.Records("customers");
+                var customers = standIn.Service.Records("customers");
                 Assert.Equal(new[] { "ACME", "Globex" }, customers.Select(c => (string)c["name"]));
                 Assert.Equal("http://globex.example", (string)customers[1]["url"]);
-                var contacts = service.Records("contacts").ToLookup(c => (int)c["customer"]["id"], c => (string)c["first_name"] + " " + c["phone"]);
+                var contacts = standIn.Service.Records("contacts").ToLookup(c => (int)c["customer"]["id"], c => (string)c["first_name"] + " " + c["phone"]);
                 Assert.Equal(new[] { "Ann 555-0101", "Cy " }, contacts[(int)customers[0]["id"]]);
                 Assert.Equal(new[] { "Bob 555-0102", "Di 555-0104" }, contacts[(int)customers[1]["id"]]);
             }
@@ -78,9 +79,9 @@ namespace MigrateOnTime.Tests.Importer
         {
             Start<ContactsCSVWorkflowController>();
             RecordErrors<RecordingContactsWorkflow>();
-            using (var service = StartService())
+            using (var standIn = new StandIn())
             {
-                SignIn(service, ScopeEnum.ManagePlanning);
+                SignIn(standIn, ScopeEnum.ManagePlanning);
                 var controller = NinjectConfig.Get<ContactsCSVController>();
                 var customer = Model<CustomerConfigViewModel>(controller.LoadFile(new LoadFileViewModel { FileName = WriteFile(NoPhoneFile) }), "CustomerConfig");
                 var url = customer.Url;
@@ -102,7 +103,7 @@ namespace MigrateOnTime.Tests.Importer
                 var import = Model<ImportViewModel>(controller.ContactConfiguration(contact), "Import");
                 var completed = Model<CompletedViewModel>(controller.Import(import), "Completed");
                 Assert.Equal(new object[] { 1, 1 }, completed.ContactsResults.Select(result => result.Value));
-                var stored = service.Records("contacts").Single();
+                var stored = standIn.Service.Records("contacts").Single();
                 Assert.Equal("peter@initech.example", (string)stored["email"]);
                 Assert.Equal(JTokenType.Null, stored["phone"].Type);
             }

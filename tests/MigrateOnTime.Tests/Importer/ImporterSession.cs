@@ -3,21 +3,17 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.IO;
 using System.Linq.Expressions;
-using System.Net;
-using System.Net.Sockets;
 using System.Reflection;
-using System.Text;
-using System.Text.RegularExpressions;
 using Magellan;
 using Magellan.Framework;
 using Magellan.Progress;
 using MigrateOnTime.OnTimeApi.Helpers;
+using MigrateOnTime.Tests.OnTimeApi;
 using MigrateOnTime.Utility.Repository;
 using MigrateOnTime.WPF.Importer.App_Start;
 using MigrateOnTime.WPF.Importer.Controllers.ContactsCSV;
 using MigrateOnTime.WPF.Importer.Controllers.UsersCSV;
 using Ninject;
-using ServiceStandIn;
 using Xunit;
 using OnTime = MigrateOnTime.OnTimeApi.OnTime;
 using Workflow = MigrateOnTime.MVC.Controllers.BaseWorkflowController<Magellan.Framework.ActionResult>;
@@ -67,30 +63,17 @@ namespace MigrateOnTime.Tests.Importer
             kernel.Rebind<Workflow>().To<TWorkflow>();
         }
 
-        public static Service StartService()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            // xunit runs shadow copies of the assemblies, so the seed is taken from where they were
-            // built.
-            var service = new Service(port, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "seed.json"));
-            service.Start();
-            return service;
-        }
-
         /// <summary>
         /// What the Connect step does once the sign-in window has brought back a code: the proxy
         /// is saved and the workflow moves from Connect to the next step, whose page is returned.
         /// </summary>
-        public static ActionResult SignIn(Service service, ScopeEnum scope)
+        public static ActionResult SignIn(StandIn standIn, ScopeEnum scope)
         {
             var onTime = NinjectConfig.Get<OnTime>();
-            onTime.Url = service.BaseUrl;
+            onTime.Url = standIn.Service.BaseUrl;
             onTime.ClientId = "importer";
             onTime.ClientSecret = "secret";
-            onTime.ObtainAccessTokenFromAuthorizationCode(Code(service, onTime.ClientId), "www.telrino.com", scope);
+            onTime.ObtainAccessTokenFromAuthorizationCode(standIn.AuthorizationCode(onTime.ClientId, "www.telrino.com"), "www.telrino.com", scope);
             var workflow = NinjectConfig.Get<Workflow>();
             workflow.Authenticate(onTime.GetMe().LoginId, onTime.Url);
             workflow.Save("ontimeproxy", onTime);
@@ -113,23 +96,6 @@ namespace MigrateOnTime.Tests.Importer
                 {
                     ConfigurationManager.AppSettings[setting.Key] = setting.Value;
                 }
-            }
-        }
-
-        private static string Code(Service service, string clientId)
-        {
-            var request = (HttpWebRequest)WebRequest.Create(service.BaseUrl + "/auth");
-            request.Method = "POST";
-            request.AllowAutoRedirect = false;
-            request.ContentType = "application/x-www-form-urlencoded";
-            var body = Encoding.UTF8.GetBytes("client_id=" + clientId + "&redirect_uri=www.telrino.com&username=admin&password=secret");
-            using (var stream = request.GetRequestStream())
-            {
-                stream.Write(body, 0, body.Length);
-            }
-            using (var response = (HttpWebResponse)request.GetResponse())
-            {
-                return Regex.Match(response.Headers["Location"], "code=(\\w+)").Groups[1].Value;
             }
         }
 

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Magellan.Framework;
+using MigrateOnTime.Tests.OnTimeApi;
 using MigrateOnTime.OnTimeApi.Helpers;
 using MigrateOnTime.WPF.Importer.App_Start;
 using MigrateOnTime.WPF.Importer.Controllers;
@@ -32,7 +33,7 @@ namespace MigrateOnTime.Tests.Importer
         public void UsersFromFileAreImportedWithTheRolesTicked()
         {
             Start<UsersCSVWorkflowController>();
-            using (var service = StartService())
+            using (var standIn = new StandIn())
             {
                 var navigator = new PageNavigator();
                 var home = Assert.IsType<HomeViewModel>(Page(new HomeController().Index()).Model);
@@ -40,7 +41,7 @@ namespace MigrateOnTime.Tests.Importer
                 home.StartUsersMigration.Execute(null);
                 Assert.Null(Model<ConnectViewModel>(navigator.Result, "Connect").BaseUrl);
 
-                var signedIn = SignIn(service, ScopeEnum.DataRead | ScopeEnum.DataWrite | ScopeEnum.DataDelete);
+                var signedIn = SignIn(standIn, ScopeEnum.DataRead | ScopeEnum.DataWrite | ScopeEnum.DataDelete);
                 Assert.Null(Model<LoadFileViewModel>(signedIn, "LoadFile").FileName);
                 var controller = NinjectConfig.Get<UsersCSVController>();
 
@@ -81,7 +82,7 @@ namespace MigrateOnTime.Tests.Importer
                 Assert.Equal("1 user(s) failed to upload.", completed.InvalidUsersMsg);
                 Assert.Equal("JDOE", completed.InvalidUsers.Single().LoginId);
                 Assert.Contains("taken", completed.InvalidUsers.Single().Result.ErrorMessage);
-                var stored = service.Records("users").ToDictionary(user => (string)user["login_id"]);
+                var stored = standIn.Service.Records("users").ToDictionary(user => (string)user["login_id"]);
                 Assert.Equal(new[] { "admin", "jdoe", "asmith" }, stored.Keys);
                 Assert.Equal(new[] { 3 }, stored["jdoe"]["security_roles"].Select(role => (int)role["id"]));
                 Assert.Equal(new[] { 2, 3 }, stored["asmith"]["security_roles"].Select(role => (int)role["id"]));

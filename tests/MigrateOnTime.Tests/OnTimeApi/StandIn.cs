@@ -3,7 +3,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Linq;
+using System.Text.RegularExpressions;
 using MigrateOnTime.OnTimeApi;
 using MigrateOnTime.OnTimeApi.Helpers;
 using MigrateOnTime.OnTimeApi.Repository;
@@ -57,8 +57,8 @@ namespace MigrateOnTime.Tests.OnTimeApi
             }
             using (var response = (HttpWebResponse)request.GetResponse())
             {
-                return new Uri(response.Headers["Location"]).Query.TrimStart('?').Split('&')
-                    .Single(parameter => parameter.StartsWith("code=")).Substring("code=".Length);
+                // The redirect may have no scheme, e.g. "www.telrino.com?code=...".
+                return Regex.Match(response.Headers["Location"], "[?&]code=([^&]+)").Groups[1].Value;
             }
         }
 
