@@ -45,11 +45,5 @@ namespace MigrateOnTime.MVC.Example.Controllers
 
             return View("IndexView", mapping);
         }
-
-        public View Mapping(PriorityMapping mapping)
-        {
-            repository.Save("mapping", mapping);
-            return View("MappingView", mapping);
-        }
     }
 }

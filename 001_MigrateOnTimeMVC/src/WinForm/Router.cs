@@ -238,13 +238,14 @@ namespace MigrateOnTime.MVC.WinForm
                     ctrl = (Controller)Activator.CreateInstance(type);
                 }
 
-                // Defaults are set only when the instance is first created, so later routes to the
-                // same controller keep the action name of the first call.
-                ctrl.SetDefaults(controller, action);
                 // One instance per controller type is cached for the life of the application and
                 // reused on every route.
                 controllers.Add(type, ctrl);
             }
+
+            // Defaults are set on every route, so View(...) resolves under this route's controller
+            // and action.
+            ctrl.SetDefaults(controller, action);
 
             return ctrl;
         }

@@ -24,7 +24,7 @@ namespace MigrateOnTime.MVC.WinForm
             if (type == null)
             {
                 // Path pass failed
-                var types = Assembly.GetCallingAssembly().GetTypes()
+                var types = Assembly.GetEntryAssembly().GetTypes()
                     .Where(t => t.IsClass)
                     .Where(t => t.Namespace.Contains($"{assembly}.Views.{controller}."))
                     .Where(t => t.Name == name);
@@ -35,7 +35,7 @@ namespace MigrateOnTime.MVC.WinForm
                     return null;
                 }
 
-                type = Type.GetType(types.FirstOrDefault().FullName);
+                type = types.FirstOrDefault();
             }
 
             // Any failure resolving through Ninject falls back to a parameterless constructor, so

@@ -11,7 +11,8 @@ namespace MigrateOnTime.Utility.Extensions
         /// </summary>
         public static IMappingExpression<TSource, TDest> IgnoreAllUnmapped<TSource, TDest>(this IMappingExpression<TSource, TDest> expression)
         {
-            expression.ForAllMembers(opt => opt.Ignore());
+            foreach (var property in typeof(TDest).GetProperties())
+                expression.ForMember(property.Name, opt => opt.Ignore());
             return expression;
         }
 

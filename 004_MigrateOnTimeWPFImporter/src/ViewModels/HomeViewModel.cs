@@ -1,5 +1,6 @@
 using System.Windows.Input;
 using Magellan.Framework;
+using MigrateOnTime.Utility.Repository;
 using MigrateOnTime.WPF.Importer.App_Start;
 using MigrateOnTime.WPF.Importer.Controllers;
 using MigrateOnTime.WPF.Importer.Controllers.UsersCSV;
@@ -24,6 +25,9 @@ namespace MigrateOnTime.WPF.Importer.ViewModels
                         // The workflow must be set before navigating, or the Connect step would
                         // run under the previously bound workflow.
                         NinjectConfig.SetWorkflow<UsersCSVWorkflowController>();
+                        // Connect moves one step back from the saved step, so a saved 0 starts the
+                        // workflow at Connect whatever ran before.
+                        NinjectConfig.Get<IRepository>().Save("step", 0);
                         this.Navigator.Navigate<UsersCSVController>(c => c.Connect());
                     });
                 }
@@ -41,6 +45,7 @@ namespace MigrateOnTime.WPF.Importer.ViewModels
                     this.startContactsMigration = new RelayCommand(() =>
                     {
                         NinjectConfig.SetWorkflow<ContactsCSVWorkflowController>();
+                        NinjectConfig.Get<IRepository>().Save("step", 0);
                         this.Navigator.Navigate<ContactsCSVController>(c => c.Connect());
                     });
                 }

@@ -9,6 +9,7 @@ using MigrateOnTime.WPF.Importer.Controllers;
 using MigrateOnTime.WPF.Importer.Controllers.ContactsCSV;
 using MigrateOnTime.WPF.Importer.Controllers.UsersCSV;
 using MigrateOnTime.WPF.Importer.Models;
+using MigrateOnTime.WPF.Importer.ViewModels;
 using Xunit;
 using static MigrateOnTime.Tests.Importer.ImporterSession;
 using Api = MigrateOnTime.OnTimeApi.Models;
@@ -43,6 +44,23 @@ namespace MigrateOnTime.Tests.Importer
                 () => Factory.ContactsCSV.CreateCustomerConfigurationController<ActionResult>().Process(),
                 () => Factory.ContactsCSV.CreateContactConfigurationController<ActionResult>().Process(),
                 () => Factory.ContactsCSV.CreateImportController<ActionResult>().Process());
+        }
+
+        [Fact]
+        public void HomeStartsEitherWorkflowAtConnectAfterAnotherWasLeftPartWay()
+        {
+            Start<UsersCSVWorkflowController>();
+            var navigator = new PageNavigator();
+            var home = new HomeViewModel { Navigator = navigator };
+
+            home.StartUsersMigration.Execute(null);
+            NinjectConfig.Get<Workflow>().Save("step", 6);
+            home.StartContactsMigration.Execute(null);
+            Model<WPF.Importer.ViewModels.ContactsCSV.ConnectViewModel>(navigator.Result, "Connect");
+
+            NinjectConfig.Get<Workflow>().Save("step", 6);
+            home.StartUsersMigration.Execute(null);
+            Model<WPF.Importer.ViewModels.UsersCSV.ConnectViewModel>(navigator.Result, "Connect");
         }
 
         private static void AssertConnectPages<TConnectViewModel>(params Func<ActionResult>[] steps)

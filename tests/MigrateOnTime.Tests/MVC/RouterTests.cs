@@ -59,11 +59,14 @@ namespace MigrateOnTime.Tests.MVC
                 var layout = form.Controls[0].Controls[0].Controls[0];
                 Assert.Equal(layout.Size, form.DisplayRectangle.Size);
 
+                // A second controller, whose view sits one namespace deeper, and back.
                 var mapping = index.GetModel();
-                Assert.Empty(Route("Home", "Mapping", mapping));
+                Assert.Empty(Route("Mapping", "Show", mapping));
                 var shown = Body(form).Controls[0];
-                Assert.Equal("MigrateOnTime.MVC.Example.Views.Home.MappingView", shown.Controls[0].GetType().FullName);
+                Assert.Equal("MigrateOnTime.MVC.Example.Views.Mapping.Priorities.MappingView", shown.Controls[0].GetType().FullName);
                 Assert.Same(mapping, shown.GetModel());
+                Assert.Empty(Route("Home", "Index", null));
+                Assert.Same(mapping, Body(form).Controls[0].GetModel());
             });
         }
 

@@ -5,7 +5,7 @@ using Xunit;
 namespace MigrateOnTime.Tests.Utility
 {
     /// <summary>
-    /// U3: the multi-source map, through the static AutoMapper configuration.
+    /// U3: the multi-source map and IgnoreAllUnmapped, through the static AutoMapper configuration.
     /// </summary>
     [Collection("Mapper")]
     public class MapperTests
@@ -36,6 +36,7 @@ namespace MigrateOnTime.Tests.Utility
         [Fact]
         public void Map_OverlaysLaterSourcesOnFirst()
         {
+            Mapper.Reset();
             Mapper.Initialize(cfg =>
             {
                 cfg.CreateMap<Row, Target>();
@@ -48,6 +49,18 @@ namespace MigrateOnTime.Tests.Utility
             Assert.Equal("extra", target.B);
             Assert.Equal("extra", target.C);
             Assert.Null(AutoMapperExtensions.Map<Target>());
+        }
+
+        [Fact]
+        public void IgnoreAllUnmapped_MapsOnlyMembersConfiguredAfterIt()
+        {
+            Mapper.Reset();
+            Mapper.Initialize(cfg => cfg.CreateMap<Extra, Target>().IgnoreAllUnmapped().ForMember(d => d.C, o => o.MapFrom(s => s.C)));
+
+            var target = Mapper.Map<Target>(new Extra { B = "extra", C = "extra" });
+
+            Assert.Null(target.B);
+            Assert.Equal("extra", target.C);
         }
     }
 }

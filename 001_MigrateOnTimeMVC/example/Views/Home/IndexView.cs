@@ -50,7 +50,7 @@ namespace MigrateOnTime.MVC.Example.Views.Home
                 accordion.Add(about);
 
                 var show = new Button { Text = "Show mapping", Width = 120, Location = new Point(10, 310) };
-                show.Click += (s, e) => Router.RouteTo("Home", "Mapping", model, error => Program.ShowError(this, error));
+                show.Click += (s, e) => Router.RouteTo("Mapping", "Show", model, error => Program.ShowError(this, error));
 
                 Controls.Add(accordion);
                 Controls.Add(show);

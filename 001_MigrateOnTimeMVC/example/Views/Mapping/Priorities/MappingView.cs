@@ -4,10 +4,11 @@ using System.Windows.Forms;
 using MigrateOnTime.MVC.Example.Models;
 using MigrateOnTime.MVC.WinForm;
 
-namespace MigrateOnTime.MVC.Example.Views.Home
+namespace MigrateOnTime.MVC.Example.Views.Mapping.Priorities
 {
     /// <summary>
-    /// Lists each source priority with the target it was mapped onto.
+    /// Lists each source priority with the target it was mapped onto. It sits one namespace below
+    /// Views.Mapping, where View.GetView's scan finds it.
     /// </summary>
     public class MappingView : UserControl
     {
