@@ -6,11 +6,11 @@ namespace MigrateOnTime.WPF.Importer.Utility
     {
         /// <summary>
         /// Removes one pair of enclosing double quotes, e.g. "\"abc\"" becomes "abc". A lone "\""
-        /// starts and ends with the quote and makes Substring throw.
+        /// is no pair and is kept as it is.
         /// </summary>
         public static string RemoveQuotes(this string value)
         {
-            if (value.StartsWith("\"") && value.EndsWith("\""))
+            if (value.Length > 1 && value.StartsWith("\"") && value.EndsWith("\""))
             {
                 return value.Substring(1, value.Length - 2);
             }

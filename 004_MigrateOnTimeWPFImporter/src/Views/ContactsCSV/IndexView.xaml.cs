@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Media;
 using MigrateOnTime.WPF.Importer.Controllers;
@@ -29,21 +30,22 @@ namespace MigrateOnTime.WPF.Importer.Views.ContactsCSV
         private void UpdateUI()
         {
             // UIStep is 1-based. The first step goes back to the menu, and the step equal to the
-            // tab count is the import step.
+            // chevron count is the import step. The hidden tab added below is no chevron.
+            var chevrons = Chevrons.Items.Cast<TabItem>().Count(tab => tab.Visibility == Visibility.Visible);
             if (BaseWorkflowController.UIStep == 1) { this.Prev.Content = "Menu"; }
             else
             {
                 this.Prev.Content = "Back";
             }
 
-            if (BaseWorkflowController.UIStep == Chevrons.Items.Count) { this.Next.Content = "Import"; }
+            if (BaseWorkflowController.UIStep == chevrons) { this.Next.Content = "Import"; }
             else
             {
                 this.Next.Content = "Next";
             }
 
-            // Past the last tab the wizard is finished, and this overrides the captions set above.
-            if (BaseWorkflowController.UIStep > Chevrons.Items.Count)
+            // Past the last chevron the wizard is finished, and this overrides the captions set above.
+            if (BaseWorkflowController.UIStep > chevrons)
             {
                 this.Prev.Content = "Menu";
                 this.Next.Content = "Close";
@@ -61,8 +63,8 @@ namespace MigrateOnTime.WPF.Importer.Views.ContactsCSV
             else
             {
                 // With no tab for the finished state, a hidden tab is added and selected so no
-                // chevron looks selected. This adds one tab per render, and each added tab raises
-                // Items.Count.
+                // chevron looks selected. It stands at index UIStep - 1, so later renders select
+                // it above instead of adding another.
                 Chevrons.Items.Add(new TabItem { Visibility = Visibility.Collapsed, IsSelected = true });
             }
         }

@@ -1,5 +1,6 @@
 using MigrateOnTime.WPF.Importer.Controllers;
 using System.ComponentModel;
+using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -26,19 +27,21 @@ namespace MigrateOnTime.WPF.Importer.Views.UsersCSV
 
         private void UpdateUI()
         {
-            // UIStep is 1-based; step 1 has no earlier page, so Prev leads back to the menu.
+            // UIStep is 1-based; step 1 has no earlier page, so Prev leads back to the menu. The
+            // hidden tab added below is no chevron.
+            var chevrons = Chevrons.Items.Cast<TabItem>().Count(tab => tab.Visibility == Visibility.Visible);
             if (BaseWorkflowController.UIStep == 1)
                 Prev.Content = "Menu";
             else
                 Prev.Content = "Back";
 
-            if (BaseWorkflowController.UIStep == Chevrons.Items.Count)
+            if (BaseWorkflowController.UIStep == chevrons)
                 Next.Content = "Import";
             else
                 Next.Content = "Next";
 
             // Past the last chevron the import is done, so this overrides both captions set above.
-            if (BaseWorkflowController.UIStep > Chevrons.Items.Count)
+            if (BaseWorkflowController.UIStep > chevrons)
             {
                 Prev.Content = "Menu";
                 Next.Content = "Close";
@@ -50,7 +53,7 @@ namespace MigrateOnTime.WPF.Importer.Views.UsersCSV
             }
 
             // With UIStep 4 and three chevrons no chevron fits, so a hidden tab is added to take
-            // the selection. Each later render in that state adds another hidden tab.
+            // the selection. It stands at index 3, so later renders in that state select it.
             if (BaseWorkflowController.UIStep -1 < Chevrons.Items.Count)
                 (Chevrons.Items[BaseWorkflowController.UIStep - 1] as TabItem).IsSelected = true;
             else

@@ -130,6 +130,10 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                         contacts.Add(contact);
                     }
 
+                    // The batch is read, so the file is closed before its contacts are posted and
+                    // before the next batch opens it again.
+                    engine.Close();
+
                     if (contacts.HasAny())
                     {
                         // Grouping is case-sensitive, but the match against existing customers
@@ -212,8 +216,6 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                     skip += take;
                 }
                 while (contacts.HasAny());
-
-                engine.Close();
 
                 this.workflow.Save("loadedContacts", loadedContacts);
                 this.workflow.Save("invalidContacts", invalidContacts);

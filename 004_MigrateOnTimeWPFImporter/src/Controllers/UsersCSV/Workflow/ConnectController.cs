@@ -39,7 +39,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
 
             try
             {
-                baseUrl = new UriBuilder("http", baseUrl).Uri.AbsoluteUri;
+                baseUrl = new UriBuilder("https", baseUrl).Uri.AbsoluteUri;
             }
             catch
             {
