@@ -28,7 +28,7 @@ namespace MigrateOnTime.MVC.Example
         }
 
         /// <summary>
-        /// The Router may report errors from a pool thread, so the message box goes to the UI thread.
+        /// The message box is shown once the Router has finished reporting, so the route ends first.
         /// </summary>
         public static void ShowError(Control owner, object error)
         {

@@ -112,10 +112,10 @@ namespace MigrateOnTime.MVC.WinForm
             // must therefore be called from the UI thread.
             var taskScheduler = TaskScheduler.FromCurrentSynchronizationContext();
             object view = null;
+            Exception error = null;
             
-            // The action runs on a pool thread; its own catch reports errors there, so onError may
-            // be called off the UI thread, and the continuation then still runs with view null and
-            // reports a second error.
+            // The action runs on a pool thread; its failure is kept there and reported by the
+            // continuation, on the UI thread, once.
             Task.Factory.StartNew(() =>
                 {
                     try
@@ -141,20 +141,17 @@ namespace MigrateOnTime.MVC.WinForm
                                         ctrl.GetType().GetMethod(action, new Type[] { }) : 
                                         ctrl.GetType().GetMethod(action, new Type[] { data.GetType() });
                         
-                        // A null method throws here and lands in the catch; exceptions thrown by
-                        // the action arrive wrapped, so onError receives the wrapper's message.
+                        // A null method throws here and lands in the catch; an exception thrown by
+                        // the action arrives wrapped, and its own is the one kept.
                         view = data == null ? method.Invoke(ctrl, null) : method.Invoke(ctrl, new object[] { data });
+                    }
+                    catch (TargetInvocationException ex)
+                    {
+                        error = ex.InnerException;
                     }
                     catch (Exception ex)
                     {
-                        // Enable all controls
-                        if (layout != null)
-                            ((Control)layout.Body).EnableControls(true);
-                        
-                        if (onError != null)
-                        {
-                            onError(ex.Message);
-                        }
+                        error = ex;
                     }
 
                     return;
@@ -162,8 +159,13 @@ namespace MigrateOnTime.MVC.WinForm
                 {
                     try
                     {
-                        // A null or non-View result ends up here, including when the background
-                        // step already failed, so onError can fire twice for one route.
+                        // A failure of the background step is reported as it is.
+                        if (error != null)
+                        {
+                            throw error;
+                        }
+
+                        // A null or non-View result ends up here.
                         if (view == null || !(view is View))
                         {
                             throw new Exception(string.Format("Unable to load view {0}", action));
@@ -174,8 +176,8 @@ namespace MigrateOnTime.MVC.WinForm
 
                         render(root);
 
-                        // Controls are re-enabled on success only when onSuccess is given; without
-                        // it the body stays disabled after a successful load.
+                        // Controls are re-enabled here only when onSuccess is given; without it
+                        // none needs it, since LoadView replaced the disabled ones with the new view.
                         if (onSuccess != null)
                         {
                             // Enable all controls
@@ -219,28 +221,32 @@ namespace MigrateOnTime.MVC.WinForm
             // throws, which the caller reports through onError.
             var type = Type.GetType(ctrlName);
 
-            // Check to see if we have this controller stored in our cache
-            if (controllers.ContainsKey(type))
+            // Routes run on pool threads, so the cache is checked and filled under a lock.
+            lock (controllers)
             {
-                ctrl = controllers[type];
-            }
-            else
-            {
-                // Create a new instance of the controller
-                try
+                // Check to see if we have this controller stored in our cache
+                if (controllers.ContainsKey(type))
                 {
-                    // Ninject is tried first so constructor dependencies are injected; any failure
-                    // falls back to the parameterless constructor.
-                    ctrl = (Controller)NinjectConfig.Get(type);
+                    ctrl = controllers[type];
                 }
-                catch
+                else
                 {
-                    ctrl = (Controller)Activator.CreateInstance(type);
-                }
+                    // Create a new instance of the controller
+                    try
+                    {
+                        // Ninject is tried first so constructor dependencies are injected; any
+                        // failure falls back to the parameterless constructor.
+                        ctrl = (Controller)NinjectConfig.Get(type);
+                    }
+                    catch
+                    {
+                        ctrl = (Controller)Activator.CreateInstance(type);
+                    }
 
-                // One instance per controller type is cached for the life of the application and
-                // reused on every route.
-                controllers.Add(type, ctrl);
+                    // One instance per controller type is cached for the life of the application
+                    // and reused on every route.
+                    controllers.Add(type, ctrl);
+                }
             }
 
             // Defaults are set on every route, so View(...) resolves under this route's controller

@@ -3,8 +3,10 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Windows.Forms;
 using MigrateOnTime.MVC.WinForm;
+using MigrateOnTime.Utility.Repository;
 using Xunit;
 using View = MigrateOnTime.MVC.WinForm.View;
 
@@ -74,12 +76,13 @@ namespace MigrateOnTime.Tests.MVC
         {
             OnFirstIdle(form =>
             {
-                // The background step reports its own failure, then the continuation reports the
-                // missing view: two calls.
-                var errors = Route("Missing", "Index", null);
-                Assert.Equal(2, errors.Count);
-                Assert.Equal("Unable to load view Index", errors[1]);
-                Assert.Equal("Unable to load view Nope", Route("Home", "Nope", null).Last());
+                // A failure of the background step is reported once, on the UI thread.
+                Assert.Single(Route("Missing", "Index", null));
+                Assert.Single(Route("Home", "Nope", null));
+
+                // An action that throws is reported with its own message.
+                new InMemoryRepository().Save("mapping", "no mapping");
+                Assert.Equal(new InvalidCastException().Message, Route("Home", "Index", null).Single());
 
                 Assert.Equal("Unable to load view.", Assert.Throws<NullReferenceException>(() => View.GetView("Home", "Missing", null)).Message);
                 Assert.Throws<MissingFieldException>(() => View.GetView("Shared", "Layout", new object()));
@@ -136,14 +139,17 @@ namespace MigrateOnTime.Tests.MVC
         }
 
         /// <summary>
-        /// Routes and pumps messages until the continuation on the UI thread has called back.
+        /// Routes and pumps messages until the continuation on the UI thread has called back; an
+        /// error reported from another thread is marked as such.
         /// </summary>
         private static List<string> Route(string controller, string action, object data)
         {
             var errors = new List<string>();
             var loaded = false;
-            Router.RouteTo(controller, action, data, e => { lock (errors) errors.Add((string)e); }, _ => loaded = true);
-            Pump(() => loaded || errors.ToArray().Any(e => e.StartsWith("Unable to load view")));
+            var ui = Thread.CurrentThread;
+            Router.RouteTo(controller, action, data, e => { lock (errors) errors.Add(Thread.CurrentThread == ui ? (string)e : "off the UI thread: " + e); }, _ => loaded = true);
+            // The continuation reports last, on this thread.
+            Pump(() => loaded || errors.ToArray().Any(e => !e.StartsWith("off the UI thread")));
             return errors;
         }
 
