@@ -18,18 +18,18 @@ namespace MigrateOnTime.Utility.Email
                 return false;
 
             MailMessage mailmessage = new MailMessage();
-            mailmessage.Subject = email.Subject;
-            // Address parsing here runs outside the try, so a malformed From, To or Cc address
-            // throws instead of returning false.
-            mailmessage.From = new MailAddress(email.From);
-
-            email.To.ForEach(to => mailmessage.To.Add(new MailAddress(to)));
-            // A null Cc list is skipped by the null-tolerant ForEach.
-            email.Cc.ForEach(cc => mailmessage.CC.Add(new MailAddress(cc)));
-            mailmessage.Body = email.Message;
-
             try
             {
+                mailmessage.Subject = email.Subject;
+                // Address parsing runs inside the try too, so a malformed From, To or Cc address
+                // returns false like a failed send.
+                mailmessage.From = new MailAddress(email.From);
+
+                email.To.ForEach(to => mailmessage.To.Add(new MailAddress(to)));
+                // A null Cc list is skipped by the null-tolerant ForEach.
+                email.Cc.ForEach(cc => mailmessage.CC.Add(new MailAddress(cc)));
+                mailmessage.Body = email.Message;
+
                 // Any send failure is swallowed and reported only as false.
                 client.Send(mailmessage);
                 return true;
@@ -37,6 +37,10 @@ namespace MigrateOnTime.Utility.Email
             catch
             {
                 return false;
+            }
+            finally
+            {
+                mailmessage.Dispose();
             }
         }
 

@@ -12,8 +12,15 @@ namespace MigrateOnTime.Utility.Extensions
         {
             var reader = new StreamReader(stream, Encoding.GetEncoding("utf-8"));
 
-            var response = reader.ReadToEnd();
-            stream.Close();
+            string response;
+            try
+            {
+                response = reader.ReadToEnd();
+            }
+            finally
+            {
+                stream.Close();
+            }
 
             return response.DeserializeToJson<T>();
         }

@@ -39,15 +39,15 @@ namespace MigrateOnTime.Utility.Extensions
 
         public static string EncodeBase64(this string value)
         {
-            // ASCII encoding turns any non-ASCII character into '?', so the round trip is lossy.
-            var data = Encoding.ASCII.GetBytes(value);
+            // UTF-8, so non-ASCII characters such as accents survive the round trip.
+            var data = Encoding.UTF8.GetBytes(value);
             return Convert.ToBase64String(data);
         }
 
         public static string DecodeFrom64(this string value)
         {
             var data = Convert.FromBase64String(value);
-            return Encoding.ASCII.GetString(data);
+            return Encoding.UTF8.GetString(data);
         }
 
         public static string ParseFirstName(this string value)
@@ -59,14 +59,15 @@ namespace MigrateOnTime.Utility.Extensions
 
         public static string ParseLastName(this string value)
         {
-            // A bracketed part counts as one token, e.g. "Ann [Van Dyke]" gives "[Van Dyke]".
+            // A bracketed part counts as one token, e.g. "Ann [Van Dyke]" gives "[Van Dyke]"; the
+            // last token is the last name.
             if (value.Contains('[') || value.Contains(']'))
             {
-                var matches = Regex.Matches(value, @"\[[^}]+\]|\S+");
+                var matches = Regex.Matches(value, @"\[[^\]]+\]|\S+");
                 if (matches.Count == 2)
                     return matches[1].Value;
                 if (matches.Count > 2)
-                    return matches[2].Value;
+                    return matches[matches.Count - 1].Value;
             }
             else
             {
@@ -74,7 +75,7 @@ namespace MigrateOnTime.Utility.Extensions
                 if (nameParts.Length == 2)
                     return nameParts[1];
                 if (nameParts.Length > 2)
-                    return nameParts[2];
+                    return nameParts[nameParts.Length - 1];
             }
             return string.Empty;
         }

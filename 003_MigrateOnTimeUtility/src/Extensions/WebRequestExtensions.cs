@@ -51,24 +51,29 @@ namespace MigrateOnTime.Utility.Extensions
         }
 
         /// <summary>
-        /// Must be called before GetResponse, since the request stream is obtained first.
+        /// Must be called before GetResponse. The content type is set before the request stream
+        /// is obtained, and that stream is closed once written.
         /// </summary>
         public static void SetContent(this WebRequest request, object content)
         {
-            var stream = request.GetRequestStream();
             // A stream is copied raw as octet-stream; anything else is sent as UTF-8 JSON.
             if (content is Stream)
             {
                 request.ContentType = "application/octet-stream";
-                (content as Stream).CopyTo(stream);
+                using (var stream = request.GetRequestStream())
+                {
+                    (content as Stream).CopyTo(stream);
+                }
                 return;
             }
 
             UTF8Encoding encoding = new UTF8Encoding();
-            request.ContentType = "application/json";
-            request.Headers.Add("Content-Encoding", encoding.HeaderName);
+            request.ContentType = "application/json; charset=" + encoding.WebName;
             var data = encoding.GetBytes(JsonConvert.SerializeObject(content));
-            stream.Write(data, 0, data.Length);
+            using (var stream = request.GetRequestStream())
+            {
+                stream.Write(data, 0, data.Length);
+            }
         }
     }
 }

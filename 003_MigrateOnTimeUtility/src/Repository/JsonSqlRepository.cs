@@ -124,10 +124,10 @@ namespace MigrateOnTime.Utility.Repository
             command.CommandType = CommandType.Text;
             command.CommandText = string.Format(DELETE, table);
             AddKeyParameter(command, key);
-            command.ExecuteNonQuery();
+            var deleted = command.ExecuteNonQuery();
             connection.Close();
-            // Returns true even when no row matched.
-            return true;
+            // False when no row matched, like the in-memory repository.
+            return deleted > 0;
         }
 
         public bool Exists<T>(string key)

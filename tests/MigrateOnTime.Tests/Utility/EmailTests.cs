@@ -117,9 +117,10 @@ namespace MigrateOnTime.Tests.Utility
         }
 
         [Fact]
-        public void SmtpEmailSender_GivesFalseWithoutRecipientOrServer()
+        public void SmtpEmailSender_GivesFalseWithoutRecipientOrServerOrForMalformedAddress()
         {
             Assert.False(SendFromConfig());
+            Assert.False(SendFromConfig("not an address"));
             // Nothing listens on the configured port here, so the send fails.
             Assert.False(SendFromConfig("admin@example.com"));
         }

@@ -49,11 +49,11 @@ namespace MigrateOnTime.Tests.Utility
         }
 
         [Fact]
-        public void Base64_RoundTripsAsciiOnly()
+        public void Base64_RoundTripsAsUtf8()
         {
             Assert.Equal("QW5uOmxlZQ==", "Ann:lee".EncodeBase64());
             Assert.Equal("Ann:lee", "QW5uOmxlZQ==".DecodeFrom64());
-            Assert.Equal("Ren?", "René".EncodeBase64().DecodeFrom64());
+            Assert.Equal("René", "René".EncodeBase64().DecodeFrom64());
         }
 
         [Fact]

@@ -72,7 +72,7 @@ namespace MigrateOnTime.Tests.Utility
         {
             var json = Send(request => request.Post<Echo>(new { Name = "Ann" }));
             Assert.Equal("POST", json.Method);
-            Assert.Equal("application/json", json.ContentType);
+            Assert.Equal("application/json; charset=utf-8", json.ContentType);
             Assert.Equal("{\"Name\":\"Ann\"}", json.Body);
 
             var raw = Send(request => request.Post<Echo>(new MemoryStream(Encoding.ASCII.GetBytes("file bytes"))));
