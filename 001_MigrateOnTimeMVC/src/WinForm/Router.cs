@@ -176,8 +176,8 @@ namespace MigrateOnTime.MVC.WinForm
 
                         render(root);
 
-                        // Controls are re-enabled here only when onSuccess is given; without it
-                        // none needs it, since LoadView replaced the disabled ones with the new view.
+                        // Controls are re-enabled here only when onSuccess is given. Without it
+                        // none needs it: LoadView replaced the disabled ones with the new view.
                         if (onSuccess != null)
                         {
                             // Enable all controls
