@@ -53,10 +53,7 @@ namespace MigrateOnTime.Utility.Extensions
 
         private static T Map<T>(object source) where T : class
         {
-            var destObject = typeof(T);
-            var sourceObject = source.GetType();
-            object returnedObject = Mapper.Map(source, sourceObject, destObject);
-            return returnedObject as T;
+            return Mapper.Map(source, source.GetType(), typeof(T)) as T;
         }
     }
 }

@@ -6,7 +6,7 @@ namespace MigrateOnTime.Utility.Extensions
     /// <summary>
     /// Reads the whole stream as UTF-8 and closes it before deserializing.
     /// </summary>
-    public static class SteamExtensions
+    public static class StreamExtensions
     {
         public static T DeserializeToJson<T>(this Stream stream)
         {
