@@ -1044,13 +1044,13 @@ namespace MigrateOnTime.OnTimeApi
         {
             try
             {
-                var newCustomer = Post<DataResponse<Contact>>("contacts", contact).Data;
-                newCustomer.ExternalId = contact.ExternalId;
+                var newContact = Post<DataResponse<Contact>>("contacts", contact).Data;
+                newContact.ExternalId = contact.ExternalId;
 
-                Insert(newCustomer);
+                Insert(newContact);
 
                 VerifyApiLimit();
-                return newCustomer;
+                return newContact;
             }
             catch (Exception ex)
             {
@@ -1150,11 +1150,11 @@ namespace MigrateOnTime.OnTimeApi
             var result = new List<T>();
             foreach (var item in source)
             {
-                var obj = post(item);
-                if (obj != null)
+                var newItem = post(item);
+                if (newItem != null)
                 {
-                    result.Add(obj);
-                    if (returnOnFirstError && !obj.Result.Successful)
+                    result.Add(newItem);
+                    if (returnOnFirstError && !newItem.Result.Successful)
                     {
                         return result;
                     }
@@ -1176,11 +1176,11 @@ namespace MigrateOnTime.OnTimeApi
             var result = new List<T>();
             foreach (var item in source)
             {
-                var obj = post(item, parent);
-                if (obj != null)
+                var newItem = post(item, parent);
+                if (newItem != null)
                 {
-                    result.Add(obj);
-                    if (returnOnFirstError && !obj.Result.Successful)
+                    result.Add(newItem);
+                    if (returnOnFirstError && !newItem.Result.Successful)
                     {
                         return result;
                     }
