@@ -215,8 +215,8 @@ namespace MigrateOnTime.MVC.WinForm
 
             // Controllers are resolved by convention: with an entry assembly named App and
             // controller "Home", the type name is "App.Controllers.HomeController, App".
-            var className = Assembly.GetEntryAssembly().GetName().Name;
-            var ctrlName = string.Format("{0}.Controllers.{1}Controller, {0}", className, controller);
+            var assemblyName = Assembly.GetEntryAssembly().GetName().Name;
+            var ctrlName = string.Format("{0}.Controllers.{1}Controller, {0}", assemblyName, controller);
             // Type.GetType returns null for an unknown name, and the dictionary lookup below then
             // throws, which the caller reports through onError.
             var type = Type.GetType(ctrlName);
@@ -267,10 +267,10 @@ namespace MigrateOnTime.MVC.WinForm
                 return layout;
             
             // Create the layout
-            var className = Assembly.GetEntryAssembly().GetName().Name;
+            var assemblyName = Assembly.GetEntryAssembly().GetName().Name;
             // Same naming convention as controllers: the layout must be Views.Shared.Layout in the
             // entry assembly.
-            var layoutName = string.Format("{0}.Views.Shared.Layout, {0}", className);
+            var layoutName = string.Format("{0}.Views.Shared.Layout, {0}", assemblyName);
             
             var layoutType = Type.GetType(layoutName);
 

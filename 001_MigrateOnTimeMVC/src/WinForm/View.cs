@@ -11,11 +11,11 @@ namespace MigrateOnTime.MVC.WinForm
     {
         private static UserControl GetView(string controller, string name)
         {
-            var assembly = Assembly.GetEntryAssembly().GetName().Name;
+            var assemblyName = Assembly.GetEntryAssembly().GetName().Name;
 
             // Entry assembly name is used both as namespace root and assembly name, so views must
             // live under "<EntryAssembly>.Views.<controller>".
-            var typeName = $"{assembly}.Views.{controller}.{name}, {assembly}";
+            var typeName = $"{assemblyName}.Views.{controller}.{name}, {assemblyName}";
 
             var type = Type.GetType(typeName);
 
@@ -26,7 +26,7 @@ namespace MigrateOnTime.MVC.WinForm
                 // Path pass failed
                 var types = Assembly.GetEntryAssembly().GetTypes()
                     .Where(t => t.IsClass)
-                    .Where(t => t.Namespace.Contains($"{assembly}.Views.{controller}."))
+                    .Where(t => t.Namespace.Contains($"{assemblyName}.Views.{controller}."))
                     .Where(t => t.Name == name);
 
                 // No matching type means null, which the public overload turns into an exception.
