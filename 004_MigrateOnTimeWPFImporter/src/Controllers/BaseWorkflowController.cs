@@ -19,7 +19,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers
         {
         }
 
-        private readonly ViewController baseController = new ViewController();
+        private readonly ViewController viewController = new ViewController();
 
         public IList<KeyValuePair<string, Func<IDataController, object>>> WorkflowSteps { get; set; }
 
@@ -40,12 +40,12 @@ namespace MigrateOnTime.WPF.Importer.Controllers
 
         public override ActionResult View(object model = null)
         {
-            return baseController.View(model);
+            return viewController.View(model);
         }
 
         public override ActionResult View(string name, object model = null)
         {
-            return baseController.View(name, model);
+            return viewController.View(name, model);
         }
 
         public override ActionResult BaseView(object model = null)

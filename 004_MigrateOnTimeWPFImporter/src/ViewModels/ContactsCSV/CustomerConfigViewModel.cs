@@ -37,41 +37,39 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.ContactsCSV
         {
             var columns = controller.Get<List<Column>>("columns");
 
-            // The variables named firstName and lastName hold the saved "name" and "url" columns,
-            // not any person's names.
-            var firstName = controller.Get<Column>("name");
-            var lastName = controller.Get<Column>("url");
+            var name = controller.Get<Column>("name");
+            var url = controller.Get<Column>("url");
 
             // The saved column is reused only if it still equals a column in the list, and it is
             // then read by position, so its Index must equal its place in the list.
-            var fn = firstName == null || columns.FirstOrDefault(c => c == firstName) == null ? null : columns[firstName.Index];
+            var nameColumn = name == null || columns.FirstOrDefault(c => c == name) == null ? null : columns[name.Index];
 
-            var ln = lastName == null || columns.FirstOrDefault(c => c == lastName) == null ? null : columns[lastName.Index];
+            var urlColumn = url == null || columns.FirstOrDefault(c => c == url) == null ? null : columns[url.Index];
 
             // Matching ignores case, and the first header that fits wins; a saved choice is never
             // replaced by a header match.
             foreach (var col in columns)
             {
-                if (fn == null)
+                if (nameColumn == null)
                 {
                     if (col.Name.ToLower() == "name" || col.Name.ToLower() == "customer_name" || col.Name.ToLower() == "customer name")
                     {
-                        fn = col;
+                        nameColumn = col;
                     }
                 }
-                if (ln == null)
+                if (urlColumn == null)
                 {
                     if (col.Name.ToLower() == "url" || col.Name.ToLower() == "customer_url" || col.Name.ToLower() == "customer url")
                     {
-                        ln = col;
+                        urlColumn = col;
                     }
                 }
             }
 
             return new CustomerConfigViewModel
             {
-                Name = fn,
-                Url = ln,
+                Name = nameColumn,
+                Url = urlColumn,
                 FileColumns = columns,
             };
         }

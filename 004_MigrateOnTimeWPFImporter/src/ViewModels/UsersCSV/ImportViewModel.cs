@@ -74,9 +74,8 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.UsersCSV
                     // A role counts only if both the user and that role are selected.
                     if (user.IsSelected && sr.IsSelected)
                     {
-                        var z = sr.HeaderSecurityRole.Name + "(s)";
-                        var res = summary[z];
-                        summary[z] = res + 1;
+                        var key = sr.HeaderSecurityRole.Name + "(s)";
+                        summary[key] = summary[key] + 1;
                     }
                 });
             });

@@ -47,7 +47,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
 
         public V Process(ImportViewModel viewModel)
         {
-            var OnTimeProxy = this.workflow.Get<OnTime>("ontimeproxy");
+            var onTimeProxy = this.workflow.Get<OnTime>("ontimeproxy");
 
             int loadedContacts = 0;
             int invalidContacts = 0;
@@ -56,9 +56,9 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
             {
                 // EndUpload in the finally block always closes this upload, on success or on
                 // error.
-                OnTimeProxy.BeginUpload();
+                onTimeProxy.BeginUpload();
 
-                var customers = OnTimeProxy.GetCustomers();
+                var customers = onTimeProxy.GetCustomers();
                 var filename = this.workflow.Get<string>("filename");
                 var columns = this.workflow.Get<List<Column>>("columns");
 
@@ -151,7 +151,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                                         .FirstOrDefault(y => y.Name.ToLower() == x.Key.ToLower());
                                     x.ForEach(z =>
                                     {
-                                        var newContact = OnTimeProxy.PostContact(new MigrateOnTime.OnTimeApi.Models.Contact()
+                                        var newContact = onTimeProxy.PostContact(new MigrateOnTime.OnTimeApi.Models.Contact()
                                         {
                                             FirstName = z.FirstName,
                                             LastName = z.LastName,
@@ -188,7 +188,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                                         Status = z.Status,
                                         CanLogin = z.CanLogin,
                                     }).ToList();
-                                    var customer = OnTimeProxy.PostCustomer(new Company()
+                                    var customer = onTimeProxy.PostCustomer(new Company()
                                     {
                                         Name = x.Key,
                                         Url = url,
@@ -198,7 +198,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                                     // The customer list is fetched again so that later groups and
                                     // later batches with this name attach to the new company
                                     // instead of creating it twice.
-                                    customers = OnTimeProxy.GetCustomers();
+                                    customers = onTimeProxy.GetCustomers();
                                     // A customer the service refused (one with a blank name)
                                     // comes back without contacts: all of them count as rejected.
                                     customer.Contacts = customer.Contacts ?? new List<MigrateOnTime.OnTimeApi.Models.Contact>();
@@ -232,7 +232,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
             }
             finally
             {
-                OnTimeProxy.EndUpload();
+                onTimeProxy.EndUpload();
             }
 
             return this.workflow.ErrorView();
