@@ -65,10 +65,10 @@ namespace MigrateOnTime.WPF.Importer.ViewModels.UsersCSV
             // For example, three loaded users give "3 user(s) uploaded successfully into
             // Telrino."
             if (loadedUsers.HasAny()) { usersMsg = string.Format("{0} user(s) uploaded successfully into Telrino.", loadedUsers.Count); }
-            else { usersMsg = string.Format("No users were uploaded into Telrino."); }
+            else { usersMsg = "No users were uploaded into Telrino."; }
 
             if (invalidUsers.HasAny()) { invalidUsersMsg = string.Format("{0} user(s) failed to upload.", invalidUsers.Count); }
-            else { invalidUsersMsg = string.Format("No errors."); }
+            else { invalidUsersMsg = "No errors."; }
 
             return new CompletedViewModel
             {

@@ -51,7 +51,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                 !Uri.IsWellFormedUriString(baseUrl, UriKind.Absolute)
                 )
             {
-                this.workflow.ErrorMessage = String.Format("You must specify a valid Telrino url.");
+                this.workflow.ErrorMessage = "You must specify a valid Telrino url.";
                 return this.workflow.ErrorView();
             }
 
@@ -91,8 +91,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.ContactsCSV.Workflow
                 // No error but also no code means the sign-in returned nothing to exchange for a
                 // token.
                 this.workflow.ErrorMessage =
-                    String.Format(
-                        "Unable to obtain access token from Telrino. Please verify your credentials and Telrino's settings.");
+                    "Unable to obtain access token from Telrino. Please verify your credentials and Telrino's settings.";
                 return workflow.ErrorView();
             }
 

@@ -47,7 +47,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
 
             if (String.IsNullOrWhiteSpace(baseUrl) || !Uri.IsWellFormedUriString(baseUrl, UriKind.Absolute))
             {
-                workflow.ErrorMessage = String.Format("You must specify a valid Telrino url.");
+                workflow.ErrorMessage = "You must specify a valid Telrino url.";
                 return workflow.ErrorView();
             }
 
@@ -74,7 +74,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
             // exchange is tried.
             if (String.IsNullOrWhiteSpace(viewModel.Code))
             {
-                workflow.ErrorMessage = String.Format("Unable to obtain access token from Telrino. Please verify your credentials and Telrino's settings.");
+                workflow.ErrorMessage = "Unable to obtain access token from Telrino. Please verify your credentials and Telrino's settings.";
                 return workflow.ErrorView();
             }
 

@@ -40,7 +40,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
 
             if (!selectedUsers.HasAny())
             {
-                workflow.ErrorMessage = string.Format("You must select at least one user.");
+                workflow.ErrorMessage = "You must select at least one user.";
                 return workflow.ErrorView();
             }
 
@@ -48,7 +48,7 @@ namespace MigrateOnTime.WPF.Importer.Controllers.UsersCSV.Workflow
             // selected users catches any user with none.
             if (selectedUsers.Count(user => user.SecurityRoles.HasAny(sr => sr.IsSelected)) != selectedUsers.Count())
             {
-                workflow.ErrorMessage = string.Format("All users must be assigned to at least one Security Role.");
+                workflow.ErrorMessage = "All users must be assigned to at least one Security Role.";
                 return workflow.ErrorView();
             }
 
