@@ -94,7 +94,7 @@ namespace MigrateOnTime.Tests.MVC
             // bin/<Configuration>/net48 of the tests, and the same of the example.
             var bin = AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/', '\\');
             var configuration = Path.GetFileName(Path.GetDirectoryName(bin));
-            var exe = Path.GetFullPath(Path.Combine(bin, "../../../../../001_MigrateOnTimeMVC/example/bin", configuration, "net48/MigrateOnTime.MVC.Example.exe"));
+            var exe = Path.GetFullPath(Path.Combine(bin, "../../../../../MigrateOnTime.MVC/example/bin", configuration, "net48/MigrateOnTime.MVC.Example.exe"));
             Assert.True(File.Exists(exe), "Build the example first: " + exe);
 
             var domain = AppDomain.CreateDomain("example", null, new AppDomainSetup { ApplicationBase = bin });

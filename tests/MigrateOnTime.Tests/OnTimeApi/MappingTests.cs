@@ -31,7 +31,7 @@ namespace MigrateOnTime.Tests.OnTimeApi
         {
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             string script;
-            while (!File.Exists(script = Path.Combine(folder.FullName, "002_MigrateOnTimeOnTimeApi", "sql", "BaseModelSqlRepository.sql")))
+            while (!File.Exists(script = Path.Combine(folder.FullName, "MigrateOnTime.OnTimeApi", "sql", "BaseModelSqlRepository.sql")))
             {
                 folder = folder.Parent;
             }

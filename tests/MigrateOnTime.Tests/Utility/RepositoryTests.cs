@@ -63,7 +63,7 @@ namespace MigrateOnTime.Tests.Utility
             // The shipped schema script, found from the test output folder up to the repository root.
             var folder = new DirectoryInfo(AppDomain.CurrentDomain.BaseDirectory);
             string script;
-            while (!File.Exists(script = Path.Combine(folder.FullName, "003_MigrateOnTimeUtility", "sql", "JsonSqlRepository.sql")))
+            while (!File.Exists(script = Path.Combine(folder.FullName, "MigrateOnTime.Utility", "sql", "JsonSqlRepository.sql")))
                 folder = folder.Parent;
             Query(File.ReadAllText(script));
         }
